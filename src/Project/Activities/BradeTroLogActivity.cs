@@ -98,7 +98,7 @@ namespace BradeTro
 
                 try
                 {
-                    string url = "https://api.webportal.example";
+                    string url = System.Environment.GetEnvironmentVariable("BRADETRO_API_URL") ?? "https://api.webportal.example";
                     var client = new RestClient(url);
                     client.Timeout = -1;
                     json_res = "";

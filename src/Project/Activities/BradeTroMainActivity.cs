@@ -57,7 +57,7 @@ namespace BradeTro
             load_data_from_local ld = new load_data_from_local();
             try
             {
-                string url = "https://api.webportal.example";
+                string url = System.Environment.GetEnvironmentVariable("BRADETRO_API_URL") ?? "https://api.webportal.example";
                 var client = new RestClient(url);
                 client.Timeout = -1;
                 string json_res = "";
