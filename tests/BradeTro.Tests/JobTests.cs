@@ -1,7 +1,9 @@
 using Android.App;
+using Android.Content;
 using Android.Webkit;
 using Android.Widget;
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -26,6 +28,7 @@ namespace BradeTro.Tests
             Environment.SetEnvironmentVariable("BRADETRO_API_URL", api_url);
             Activity.Running.Clear();
             Toast.Shown.Clear();
+            Activity.Opened.Clear();
             AlertDialog.Open = null;
         }
 
@@ -46,6 +49,12 @@ namespace BradeTro.Tests
         }
 
         string Saved(string file_name) { return File.ReadAllText(Path.Combine(home, "Documents", file_name)); }
+
+        static void SaveLogIn()
+        {
+            new load_data_from_local().write_data("admin", "user_id");
+            new load_data_from_local().write_data("admin123", "user_password");
+        }
 
         static Activity Start()
         {
@@ -101,9 +110,65 @@ namespace BradeTro.Tests
         [Fact]
         public void Start_with_a_saved_log_in_opens_the_portal_at_once()
         {
-            new load_data_from_local().write_data("admin", "user_id");
-            new load_data_from_local().write_data("admin123", "user_password");
+            SaveLogIn();
             Assert.Equal("https://webportal.example/LogInAdmin?admin=admin123", PortalUrl(Assert.IsType<MainActivity>(Start())));
+        }
+
+        [Fact]
+        public void Back_on_the_main_screen_asks_to_exit_where_no_stays_yes_keeps_the_log_in_and_logout_clears_it()
+        {
+            SaveLogIn();
+            var main = Start();
+            main.OnBackPressed();
+            Assert.Equal("Exit", AlertDialog.Open.Title);
+            AlertDialog.Open.Click("No");
+            Assert.Same(main, Assert.Single(Activity.Running));
+            main.OnBackPressed();
+            AlertDialog.Open.Click("Yes");
+            Assert.Empty(Activity.Running);
+            Assert.Equal("admin", Saved("user_id"));
+            Start().OnBackPressed();
+            AlertDialog.Open.Click("Logout");
+            Assert.Empty(Activity.Running);
+            Assert.Equal("", Saved("user_id") + Saved("user_password"));
+        }
+
+        [Fact]
+        public void Back_image_on_the_log_in_screen_closes_the_app()
+        {
+            Start().FindViewById<ImageView>(Resource.Id.act_log_img_back_btn).PerformClick();
+            Assert.Empty(Activity.Running);
+        }
+
+        [Fact]
+        public void Register_opens_the_registration_page_in_the_browser()
+        {
+            Start().FindViewById<Button>(Resource.Id.act_log_btn_register).PerformClick();
+            var intent = Assert.Single(Activity.Opened);
+            Assert.Equal(Intent.ActionView, intent.Action);
+            Assert.Equal("https://webportal.example/Register", intent.Data.ToString());
+        }
+
+        [Fact]
+        public void A_link_tapped_in_the_portal_stays_in_the_web_view()
+        {
+            SaveLogIn();
+            var web_view = Start().FindViewById<WebView>(Resource.Id.AOC_webiew);
+            web_view.TapLink("https://webportal.example/Orders");
+            Assert.Equal("https://webportal.example/Orders", web_view.Url);
+        }
+
+        [Fact]
+        public void Json_of_the_api_turns_into_a_data_table_and_back()
+        {
+            var ld = new load_data_from_local();
+            string json = "[{\"Message\":\"Logged In\",\"TokenValue\":\"abc\"},{\"Message\":\"Wrong\",\"TokenValue\":\"\"}]";
+            var dt = ld.JsonStringToDataTable(json);
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal("abc", dt.Rows[0]["TokenValue"]);
+            Assert.Equal("Wrong", dt.Rows[1]["Message"]);
+            Assert.Equal(json, ld.DataTableToJSONWithStringBuilder(dt));
+            Assert.Equal("", ld.DataTableToJSONWithStringBuilder(new DataTable()));
         }
     }
 }

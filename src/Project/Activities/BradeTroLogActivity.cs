@@ -75,6 +75,7 @@ namespace BradeTro
 
         private void Act_log_btn_register__Click(object sender, EventArgs e)
         {
+            StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://webportal.example/Register")));
         }
 
         void act_log()
