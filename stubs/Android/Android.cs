@@ -54,13 +54,14 @@ namespace Android.App
         {
             var resource = GetType().Assembly.GetType(GetType().Namespace + ".Resource");
             var layout = resource.GetNestedType("Layout").GetFields().First(f => (int)f.GetValue(null) == layoutResID).Name;
+            var ids = resource.GetNestedType("Id");
             XNamespace android = "http://schemas.android.com/apk/res/android";
             foreach (var element in XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "layout", layout + ".xml")).Descendants())
             {
                 var id = (string)element.Attribute(android + "id");
                 if (id == null) continue;
                 var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(t => t.Name == element.Name.LocalName));
-                view.Id = (int)resource.GetNestedType("Id").GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+                view.Id = (int)ids.GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
                 if (view is TextView text_view) text_view.Text = (string)element.Attribute(android + "text") ?? "";
                 Views[view.Id] = view;
             }
