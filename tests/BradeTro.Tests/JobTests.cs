@@ -84,12 +84,12 @@ namespace BradeTro.Tests
         }
 
         [Fact]
-        public void Log_in_with_a_hash_in_the_password_opens_the_portal_and_saves_the_log_in()
+        public void Log_in_with_a_trailing_space_and_query_characters_opens_the_portal_and_saves_the_log_in()
         {
-            var top = LogIn("sara", "pass#123");
-            Assert.Equal("https://webportal.example/LogInAdmin?sara=pass#123", PortalUrl(Assert.IsType<MainActivity>(Assert.Single(Activity.Running))));
+            var top = LogIn("sara ", "pass#1+2&3");
+            Assert.Equal("https://webportal.example/LogInAdmin?sara=pass%231%2B2%263", PortalUrl(Assert.IsType<MainActivity>(Assert.Single(Activity.Running))));
             Assert.Equal("sara", Saved("user_id"));
-            Assert.Equal("pass#123", Saved("user_password"));
+            Assert.Equal("pass#1+2&3", Saved("user_password"));
         }
 
         [Fact]

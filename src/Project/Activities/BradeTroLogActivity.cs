@@ -103,8 +103,8 @@ namespace BradeTro
                     var client = new RestClient(url);
                     client.Timeout = -1;
                     json_res = "";
-                    password = password.Replace("#", "%23");
-                    var request = new RestRequest("/LogIn/LogInUser?log_id=" + member_id + "&password=" + password, Method.GET);
+                    password = Uri.EscapeDataString(password);
+                    var request = new RestRequest("/LogIn/LogInUser?log_id=" + Uri.EscapeDataString(member_id) + "&password=" + password, Method.GET);
                     string body = "";
 
                     request.AddParameter("application/json", body, ParameterType.RequestBody);
@@ -119,7 +119,7 @@ namespace BradeTro
 
                 if (c != "")
                 {
-                    ld.write_data(act_log_txt_user_name_.Text, "user_id");
+                    ld.write_data(member_id, "user_id");
                     ld.write_data(act_log_txt_password_.Text, "user_password");
                     OnBackPressed();
                     StartActivity(typeof(StartActivity));

@@ -45,7 +45,7 @@ namespace BradeTro
 
             if (log_authenticate(us, pwd))
             {
-                webView.LoadUrl("https://webportal.example/LogInAdmin?" + us + "=" + pwd); return;
+                webView.LoadUrl("https://webportal.example/LogInAdmin?" + System.Uri.EscapeDataString(us) + "=" + System.Uri.EscapeDataString(pwd)); return;
             }
             StartActivity(typeof(LogActivity));
         }
@@ -61,9 +61,9 @@ namespace BradeTro
                 var client = new RestClient(url);
                 client.Timeout = -1;
                 string json_res = "";
-                password = password.Replace("#", "%23");
+                password = System.Uri.EscapeDataString(password);
 
-                var request = new RestRequest("/LogIn/LogInUser?log_id=" + user_id + "&password=" + password, Method.GET);
+                var request = new RestRequest("/LogIn/LogInUser?log_id=" + System.Uri.EscapeDataString(user_id) + "&password=" + password, Method.GET);
                 string body = "";
 
                 request.AddParameter("application/json", body, ParameterType.RequestBody);
