@@ -14,14 +14,14 @@ using Xunit;
 namespace BradeTro.Tests
 {
     // The Android stand-in keeps static state (running activities, toasts, the open dialog): the tests stay in this one class, which xunit runs one test at a time.
-    public class JobTests : IDisposable
+    public class BradeTroTests : IDisposable
     {
         static readonly string api_url = "http://127.0.0.1:" + FreePort();
         readonly string home = Directory.CreateTempSubdirectory().FullName;
 
-        static JobTests() { Api.Program.Start(api_url); }
+        static BradeTroTests() { Api.Program.Start(api_url); }
 
-        public JobTests()
+        public BradeTroTests()
         {
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
