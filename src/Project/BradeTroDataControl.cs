@@ -63,11 +63,11 @@ namespace BradeTro
                     {
                         if (j < table.Columns.Count - 1)
                         {
-                            JSONString.Append("\"" + table.Columns[j].ColumnName.ToString() + "\":" + "\"" + table.Rows[i][j].ToString() + "\",");
+                            JSONString.Append("\"" + table.Columns[j].ColumnName + "\":" + "\"" + table.Rows[i][j].ToString() + "\",");
                         }
                         else if (j == table.Columns.Count - 1)
                         {
-                            JSONString.Append("\"" + table.Columns[j].ColumnName.ToString() + "\":" + "\"" + table.Rows[i][j].ToString() + "\"");
+                            JSONString.Append("\"" + table.Columns[j].ColumnName + "\":" + "\"" + table.Rows[i][j].ToString() + "\"");
                         }
                     }
                     if (i == table.Rows.Count - 1)
@@ -140,9 +140,7 @@ namespace BradeTro
                         string v = replyc.Substring(idx + 1).Replace("\"", "");
                         nr[n] = v;
                     }
-                    catch (Exception ex)
-                    {
-                    }
+                    catch { }
                 }
                 dt.Rows.Add(nr);
             }

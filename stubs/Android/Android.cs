@@ -180,7 +180,6 @@ namespace Android.Widget
     public class EditText : TextView { }
     public class Button : TextView { }
     public class ImageView : View { }
-    public class ProgressBar : View { }
     public enum ToastLength { Short, Long }
 
     public class Toast

@@ -102,7 +102,6 @@ namespace BradeTro
                     string url = System.Environment.GetEnvironmentVariable("BRADETRO_API_URL") ?? "https://api.webportal.example";
                     var client = new RestClient(url);
                     client.Timeout = -1;
-                    json_res = "";
                     password = Uri.EscapeDataString(password);
                     var request = new RestRequest("/LogIn/LogInUser?log_id=" + Uri.EscapeDataString(member_id) + "&password=" + password, Method.GET);
                     string body = "";
@@ -127,9 +126,8 @@ namespace BradeTro
                 }
 
             }
-            catch (Exception ec)
+            catch (Exception)
             {
-                msg = ec.Message;
                 msg = "Please Check your internet connection";
             }
             if (msg.Trim() != "")

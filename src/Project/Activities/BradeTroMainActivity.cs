@@ -22,7 +22,6 @@ namespace BradeTro
     {
 
         private WebView webView;
-        private static ProgressBar progressBar;
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -33,7 +32,6 @@ namespace BradeTro
             /////START Javascript
             webView.Settings.JavaScriptEnabled = true;
             webView.Settings.DomStorageEnabled = true;
-            webView.Settings.JavaScriptEnabled = true;
             webView.SetWebViewClient(new HybridWebViewClient());
             webView.SetWebChromeClient(new WebChromeClient());
             
@@ -70,8 +68,7 @@ namespace BradeTro
                 IRestResponse response = client.Execute(request);
                 json_res = response.Content;
                 DataTable dt = ld.JsonStringToDataTable(json_res);
-                string tk = "";
-                tk = dt.Rows[0]["TokenValue"].ToString();
+                string tk = dt.Rows[0]["TokenValue"].ToString();
 
                 if (tk != "")
                 { act_done = true; }                
