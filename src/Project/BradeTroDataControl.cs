@@ -108,10 +108,10 @@ namespace BradeTro
                 {
                     try
                     {
-                        string replyc = rowData.Replace("\r\n", "");
-                        replyc = replyc.Trim();
-                        int idx = replyc.IndexOf(":");
-                        string n = replyc.Substring(0, idx - 1).Replace("\"", "");
+                        string pair = rowData.Replace("\r\n", "");
+                        pair = pair.Trim();
+                        int idx = pair.IndexOf(":");
+                        string n = pair.Substring(0, idx - 1).Replace("\"", "");
                         if (!ColumnsName.Contains(n))
                         {
                             ColumnsName.Add(n);
@@ -133,11 +133,11 @@ namespace BradeTro
                 {
                     try
                     {
-                        string replyc = rowData.Replace("\r\n", "");
-                        replyc = replyc.Trim();
-                        int idx = replyc.IndexOf(":");
-                        string n = replyc.Substring(0, idx - 1).Replace("\"", "");
-                        string v = replyc.Substring(idx + 1).Replace("\"", "");
+                        string pair = rowData.Replace("\r\n", "");
+                        pair = pair.Trim();
+                        int idx = pair.IndexOf(":");
+                        string n = pair.Substring(0, idx - 1).Replace("\"", "");
+                        string v = pair.Substring(idx + 1).Replace("\"", "");
                         nr[n] = v;
                     }
                     catch { }

@@ -92,7 +92,7 @@ namespace BradeTro
             load_data_from_local ld = new load_data_from_local();
 
             string msg = "";
-            string c = "";
+            string token = "";
             try
             {
                 string json_res = "";
@@ -114,9 +114,9 @@ namespace BradeTro
 
                 var dt = ld.JsonStringToDataTable(json_res);
                 msg = dt.Rows[0]["Message"].ToString();
-                c = dt.Rows[0]["TokenValue"].ToString();
+                token = dt.Rows[0]["TokenValue"].ToString();
 
-                if (c != "")
+                if (token != "")
                 {
                     ld.write_data(member_id, "user_id");
                     ld.write_data(act_log_txt_password_.Text, "user_password");
